@@ -10,6 +10,7 @@ namespace Sylenor
         /// comparisons.
         /// </summary>
         None = 0,
+        Info,
         Debug,
         Verbose,
     }

@@ -114,7 +114,7 @@ namespace Sylenor.Internal
             // Parameters come from the attached object when there is one, otherwise from the
             // manager's master set; curves, state changes and variant selection all read from this
             // set.
-            m_Params = m_IsAttachedToObject ? m_Object.Params : m_Manager.MasterParams;
+            m_Params = m_IsAttachedToObject ? (AudioParamSet) m_Object.Params : m_Manager.MasterParams;
 
             m_StopFadeVolume = 1.0f;
 
@@ -184,7 +184,7 @@ namespace Sylenor.Internal
         {
             // A zero handle means this slot is already disposed, so a second call returns before
             // releasing tracks or the event twice.
-            if (m_Handle == 0)
+            if ((uint) m_Handle == 0)
                 return;
             
             m_Handle = AudioHandle.Null;
@@ -371,7 +371,7 @@ namespace Sylenor.Internal
 
             if (m_Object != null)
             {
-                RuntimeSettings.Combine(ref m_LastKnownSettings, m_Object.Voice);
+                RuntimeSettings.Combine(ref m_LastKnownSettings, (RuntimeSettings) m_Object.Voice);
             }
 
             m_CurveMonitor.Evaluate(m_Params, ref m_LastKnownSettings); 
@@ -705,7 +705,7 @@ namespace Sylenor.Internal
             public WaitEnumerator(EventInstance inPlayer)
             {
                 m_Instance = inPlayer;
-                m_Current = m_Instance.m_Handle;
+                m_Current = (uint) m_Instance.m_Handle;
             }
 
             public void Dispose()
@@ -722,7 +722,7 @@ namespace Sylenor.Internal
             {
                 // A handle of zero, from creation on a disposed instance or after Dispose, ends
                 // the wait at once.
-                return m_Current > 0 && m_Instance.m_Handle == m_Current && m_Instance.IsPlaying();
+                return m_Current > 0 && (uint) m_Instance.m_Handle == m_Current && m_Instance.IsPlaying();
             }
 
             public void Reset()

@@ -161,7 +161,7 @@ namespace Sylenor.Internal
         {
             // A bus override on the object replaces the event's own bus. GetBus is used without a
             // check, so an unknown override ID is not caught here.
-            if (inObject != null && inObject.BusOverride != AudioBusID.Default)
+            if (inObject != null && inObject.BusOverride != AudioBusID.Null)
             {
                 return inMgr.MasterBank.GetBus((Int32)inObject.BusOverride).PostEvent(this, inObject, inFlags);
             }
