@@ -167,7 +167,7 @@ namespace Sylenor
             if (mgr != null) {
                 EventInstance target = mgr.Pool[this];
                 if (target != null) {
-                    target.GetOutputData(outSamples, inTrack, inChannel);
+                    return target.GetOutputData(outSamples, inTrack, inChannel);
                 }
             }
             return false;

@@ -146,7 +146,7 @@ namespace Sylenor.Internal
                 // Adjusts the path for the JSON format before it is turned into a URL for the web
                 // request.
                 finalPath = PathUtility.CorrectPath(finalPath, Serializer.Format.JSON);
-                using (UnityWebRequest www = new UnityWebRequest(PathUtility.PathToURL(finalPath)))
+                using (UnityWebRequest www = UnityWebRequest.Get(PathUtility.PathToURL(finalPath)))
                 {
                     yield return www.SendWebRequest();
                     // A failed read logs an error and leaves the master bank unchanged; no

@@ -441,10 +441,10 @@ namespace Sylenor.Internal
         {
             // The offset is capped at the last sample, so a seek past the end on a non-looping
             // event lands on the final sample. For example, 3 s at 44100 Hz gives sample 132300.
-            int sampleOffset = Mathf.Min(Mathf.RoundToInt(m_PlaybackTime * m_Sample.Asset.frequency), m_Sample.Asset.samples - 1);
+            int sampleOffset = Mathf.Min(Mathf.RoundToInt(m_PlaybackTime * m_Source.clip.frequency), m_Source.clip.samples - 1);
             if (m_Event.Loop)
             {
-                sampleOffset %= m_Sample.Asset.samples;
+                sampleOffset %= m_Source.clip.samples;
             }
 
             m_Source.timeSamples = sampleOffset;
