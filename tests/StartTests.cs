@@ -1,0 +1,31 @@
+using System;
+using Sylenor.Internal;
+using UnityEngine;
+using Xunit;
+
+namespace Sylenor.Tests
+{
+    public class StartTests : EngineTest
+    {
+        [Fact]
+        public void BootstrapAwakeInitializesAndShutdownEndsTheEngine()
+        {
+            GameObject gameObject = Make("Bootstrap", false);
+            SetField(gameObject.AddComponent<AudioBootstrap>(), "m_Settings", Settings());
+            Assert.False(AudioEngine.IsInitialized());
+
+            gameObject.SetActive(true);
+            Assert.True(AudioEngine.IsInitialized());
+            Assert.True(AudioEngine.IsLoading());
+            Frames(2);
+            Assert.False(AudioEngine.IsLoading());
+            Bank master;
+            Assert.True(AudioMgr.Get().MasterBank.TryGetBank(Bank.MASTER_BANK_ID, out master));
+            Assert.True(AudioEngine.HasEvent("event://tone"));
+
+            AudioEngine.Shutdown();
+            Assert.False(AudioEngine.IsInitialized());
+            Assert.Throws<InvalidOperationException>(() => AudioEngine.PostEvent("event://tone"));
+        }
+    }
+}
