@@ -27,5 +27,26 @@ namespace Sylenor.Tests
             Assert.False(AudioEngine.IsInitialized());
             Assert.Throws<InvalidOperationException>(() => AudioEngine.PostEvent("event://tone"));
         }
+
+        [Fact]
+        public void AfterTheApplicationQuitsCallsReturnTheirDefaults()
+        {
+            StartEngine();
+            try
+            {
+                PlayerLoop.Quit();
+                Assert.True(AudioMgr.IsShuttingDown());
+                Assert.False(AudioEngine.IsInitialized());
+                Assert.Equal(AudioHandle.Null, AudioEngine.PostEvent("event://tone"));
+                Assert.Null(AudioEngine.Params);
+                Assert.Equal(1, AudioEngine.Settings.GetVolume("bus://sfx"));
+                Assert.False(AudioEngine.IsLoading());
+            }
+            finally
+            {
+                // The flag stays set once sent: clear it so that no other test depends on this one.
+                typeof(AudioMgr).GetField("s_AppQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            }
+        }
     }
 }
