@@ -95,7 +95,7 @@ namespace Sylenor.Tests
         {
             for (Type type = inTarget.GetType(); type != null; type = type.BaseType)
             {
-                FieldInfo field = type.GetField(inName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                FieldInfo field = type.GetField(inName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 if (field != null)
                 {
                     field.SetValue(inTarget, inValue);

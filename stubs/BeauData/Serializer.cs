@@ -109,15 +109,20 @@ namespace BeauData
             return m_Current.TryGetProperty(inKey, out outElement);
         }
 
+        private void ReadValue<T>(string inKey, ref T ioValue, Func<JsonElement, T> inRead)
+        {
+            JsonElement element;
+            if (TryGet(inKey, out element))
+                ioValue = inRead(element);
+        }
+
         #endregion // Read
 
         #region Values
 
         public void Serialize(string inKey, ref int ioValue)
         {
-            JsonElement element;
-            if (TryGet(inKey, out element))
-                ioValue = element.GetInt32();
+            ReadValue(inKey, ref ioValue, (JsonElement element) => element.GetInt32());
         }
 
         public void Serialize(string inKey, ref int ioValue, int inDefault)
@@ -128,9 +133,7 @@ namespace BeauData
 
         public void Serialize(string inKey, ref float ioValue)
         {
-            JsonElement element;
-            if (TryGet(inKey, out element))
-                ioValue = element.GetSingle();
+            ReadValue(inKey, ref ioValue, (JsonElement element) => element.GetSingle());
         }
 
         public void Serialize(string inKey, ref float ioValue, float inDefault)
@@ -141,9 +144,7 @@ namespace BeauData
 
         public void Serialize(string inKey, ref bool ioValue)
         {
-            JsonElement element;
-            if (TryGet(inKey, out element))
-                ioValue = element.GetBoolean();
+            ReadValue(inKey, ref ioValue, (JsonElement element) => element.GetBoolean());
         }
 
         public void Serialize(string inKey, ref bool ioValue, bool inDefault)
@@ -154,9 +155,7 @@ namespace BeauData
 
         public void Serialize(string inKey, ref string ioValue)
         {
-            JsonElement element;
-            if (TryGet(inKey, out element))
-                ioValue = element.GetString();
+            ReadValue(inKey, ref ioValue, (JsonElement element) => element.GetString());
         }
 
         public void Serialize(string inKey, ref string ioValue, string inDefault)
@@ -170,9 +169,7 @@ namespace BeauData
         /// </summary>
         public void Enum<TEnum>(string inKey, ref TEnum ioValue) where TEnum : struct, System.Enum
         {
-            JsonElement element;
-            if (TryGet(inKey, out element))
-                ioValue = System.Enum.Parse<TEnum>(element.GetString());
+            ReadValue(inKey, ref ioValue, (JsonElement element) => System.Enum.Parse<TEnum>(element.GetString()));
         }
 
         public void Array(string inKey, ref int[] ioArray)

@@ -44,7 +44,7 @@ namespace UnityEngine
                 {
                     if (File.Exists(basePath + extension))
                     {
-                        request.asset = new TextAsset() { name = Path.GetFileName(inPath), text = File.ReadAllText(basePath + extension) };
+                        request.asset = new TextAsset() { text = File.ReadAllText(basePath + extension) };
                         break;
                     }
                 }

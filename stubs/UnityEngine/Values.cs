@@ -28,14 +28,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Nothing turns here: a rotation is only stored and copied.
+    /// </summary>
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        static public Quaternion identity { get { return new Quaternion() { w = 1 }; } }
+        static public Quaternion identity { get { return new Quaternion(); } }
     }
 
     static public class Mathf
