@@ -155,14 +155,8 @@ namespace UnityEngine
             foreach (Transform child in m_Transform.Children.ToArray())
                 Destroy(child.gameObject);
 
-            bool wasActive = activeInHierarchy;
             foreach (Component component in m_Components.ToArray())
-            {
-                MonoBehaviour behaviour = component as MonoBehaviour;
-                if (behaviour != null)
-                    behaviour.OnDestroyBehaviour(wasActive);
                 Destroy(component);
-            }
 
             m_Transform.SetParent(null);
             PlayerLoop.Unregister(this);
@@ -258,13 +252,15 @@ namespace UnityEngine
                 Send(enabled ? "OnEnable" : "OnDisable");
         }
 
-        internal void OnDestroyBehaviour(bool inbWasActive)
+        internal override void OnDestroyObject()
         {
-            if (!m_Awake)
-                return;
-            if (inbWasActive && enabled)
-                Send("OnDisable");
-            Send("OnDestroy");
+            if (m_Awake)
+            {
+                if (isActiveAndEnabled)
+                    Send("OnDisable");
+                Send("OnDestroy");
+            }
+            base.OnDestroyObject();
         }
 
         /// <summary>
