@@ -69,7 +69,7 @@ namespace BeauData
             {
                 using (JsonDocument document = JsonDocument.Parse(inText))
                 {
-                    T obj = ioObject == null ? new T() : ioObject;
+                    T obj = ioObject;
                     new Serializer().ReadObject(document.RootElement, ref obj);
                     ioObject = obj;
                     return true;
