@@ -38,7 +38,10 @@ namespace Sylenor.Tests
         {
             StartEngine();
             int sampleID = AudioEngine.Dynamic.LoadSampleFromStreaming("Audio/later");
+            // A sample still loading is not queued again.
+            AudioEngine.Dynamic.RetryFailedSamples();
             RunUntilDone(AudioEngine.WaitToFinishLoading(true));
+            Assert.Equal(2, Log.Split("Error loading audio").Length);
             Assert.True(AudioEngine.Dynamic.DynamicSamplesFailed());
             Assert.Equal(LoadStatus.Error, StatusOf(sampleID));
 

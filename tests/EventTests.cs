@@ -135,12 +135,22 @@ namespace Sylenor.Tests
         public void AnOverriddenSampleOrClipPlaysOncePlayIsCalled()
         {
             StartEngine();
-            // A manual event is played in the frame it is posted in.
             AudioHandle byID = AudioEngine.PostEvent("event://tone", null, AudioEventFlags.PlayManually)
-                .OverrideSample(AudioEngine.StringToID("sample://high")).Play();
+                .OverrideSample(AudioEngine.StringToID("sample://high"));
             AudioClip clip = (AudioClip) Resources.LoadAsync<AudioClip>("Audio/high").asset;
-            AudioHandle byClip = AudioEngine.PostEvent("event://tone", null, AudioEventFlags.PlayManually).OverrideSample(clip).Play();
+            AudioHandle byClip = AudioEngine.PostEvent("event://tone", null, AudioEventFlags.PlayManually).OverrideSample(clip);
+            AudioHandle plain = AudioEngine.PostEvent("event://tone", null, AudioEventFlags.PlayManually);
+            // A manual event stays silent and alive until Play.
+            Frames(5);
+            Assert.True(byID.Exists() && plain.Exists());
+            Assert.False(byID.IsPlaying() || plain.IsPlaying());
+            Assert.False(SourceOf(byID).isPlaying);
+            byID.Play();
+            byClip.Play();
+            plain.Play();
             Frames(2);
+            Assert.Equal("tone", SourceOf(plain).clip.name);
+            Assert.True(SourceOf(plain).isPlaying);
             Assert.Equal("high", SourceOf(byID).clip.name);
             Assert.True(SourceOf(byID).isPlaying);
             Assert.Same(clip, SourceOf(byClip).clip);
@@ -149,6 +159,20 @@ namespace Sylenor.Tests
             Frames(20);
             Assert.False(byID.Exists());
             Assert.False(byClip.Exists());
+        }
+
+        [Fact]
+        public void ASeekPastTheEndWrapsALoopAndStopsAtTheLastSampleOtherwise()
+        {
+            StartEngine();
+            AudioHandle loop = AudioEngine.PostEvent("event://music");
+            AudioHandle once = AudioEngine.PostEvent("event://tone");
+            Frames(1);
+            // The tone has 4000 samples at 8 kHz: 1.3 s is sample 10400.
+            loop.SeekPlaybackPosition(1.3f);
+            once.SeekPlaybackPosition(1.3f);
+            Assert.Equal(2400, SourceOf(loop).timeSamples);
+            Assert.Equal(3999, SourceOf(once).timeSamples);
         }
 
         [Fact]

@@ -63,6 +63,7 @@ namespace Sylenor.Tests
             Frames(1);
             AudioSource source = SourceOf(handle);
             Assert.Equal(1f, source.volume, 3);
+            Assert.Equal(1f, source.spatialBlend, 3);
 
             AudioEngine.Params.SetRealtime("param://rtpc", 0, 0.5f);
             Assert.Equal(0f, AudioEngine.Params.GetRealtime("param://rtpc"));
@@ -70,6 +71,7 @@ namespace Sylenor.Tests
             Assert.InRange(source.volume, 0.3f, 0.7f);
             Frames(16);
             Assert.Equal(0f, source.volume, 3);
+            Assert.Equal(0f, source.spatialBlend, 3);
             Assert.True(source.mute);
         }
 

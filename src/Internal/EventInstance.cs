@@ -92,7 +92,8 @@ namespace Sylenor.Internal
         /// </summary>
         public AudioHandle Initialize(EventObject inEvent, AudioObject inObject, AudioEventFlags inFlags)
         {
-            m_CurrentState = State.Loading;
+            // A new instance waits, silent, until Play sets its state.
+            m_CurrentState = State.Stopped;
             m_Flags = inFlags;
 
             m_Event = inEvent;

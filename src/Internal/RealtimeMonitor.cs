@@ -62,6 +62,11 @@ namespace Sylenor.Internal
                             ioSettings.Pitch *= m_LastParamCurveValues[i];
                             break;
                         }
+                    case RealtimeParamTarget.Spatial:
+                        {
+                            ioSettings.SpatialBlend *= m_LastParamCurveValues[i];
+                            break;
+                        }
                     case RealtimeParamTarget.Mute:
                         {
                             // Mute and pause test the raw parameter value, not the curve output: 1

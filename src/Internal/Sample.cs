@@ -160,9 +160,9 @@ namespace Sylenor.Internal
         /// Explicitly retries loading.
         /// </summary>
         public IEnumerator Retry() {
-            // A retry is only possible while someone holds a reference. With m_Error set, m_Loaded
-            // is also true, so a failed load passes this check.
-            if ((m_Loaded && !m_Error) || m_RefCount <= 0)
+            // A retry is only possible while someone holds a reference, and only a failed load
+            // passes this check: loaded and pending samples are left alone.
+            if (!m_Error || m_RefCount <= 0)
                 return null;
             // Clearing m_Loaded before enqueueing makes WaitUntilLoaded block until the new
             // attempt finishes.
@@ -265,7 +265,7 @@ namespace Sylenor.Internal
 
             // The extension is taken after the correction step, so the audio type matches the
             // extension that was actually requested.
-            string extension = Path.GetExtension(finalPath);
+            string extension = Path.GetExtension(finalPath).TrimStart('.');
 
             using (UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(finalPath, AudioPlugins.AudioTypeForExtension(extension)))
             {

@@ -439,12 +439,16 @@ namespace Sylenor.Internal
         /// </summary>
         private void SyncSourcePlaybackTime()
         {
-            // The offset is capped at the last sample, so a seek past the end on a non-looping
-            // event lands on the final sample. For example, 3 s at 44100 Hz gives sample 132300.
-            int sampleOffset = Mathf.Min(Mathf.RoundToInt(m_PlaybackTime * m_Source.clip.frequency), m_Source.clip.samples - 1);
+            // A seek past the end wraps on a looping event; on a non-looping event the offset is
+            // capped at the last sample. For example, 3 s at 44100 Hz gives sample 132300.
+            int sampleOffset = Mathf.RoundToInt(m_PlaybackTime * m_Source.clip.frequency);
             if (m_Event.Loop)
             {
                 sampleOffset %= m_Source.clip.samples;
+            }
+            else
+            {
+                sampleOffset = Mathf.Min(sampleOffset, m_Source.clip.samples - 1);
             }
 
             m_Source.timeSamples = sampleOffset;

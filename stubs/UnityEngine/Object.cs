@@ -142,6 +142,9 @@ namespace UnityEngine
         /// </summary>
         public void SendMessage(string inMethodName, object inValue)
         {
+            // As in Unity, an inactive object receives no messages.
+            if (!activeInHierarchy)
+                return;
             foreach (Component component in m_Components.ToArray())
             {
                 System.Reflection.MethodInfo method = PlayerLoop.FindMessage(component.GetType(), inMethodName);
