@@ -3,7 +3,6 @@
 // frames and quits.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Sylenor;
 using Sylenor.Internal;
 using UnityEngine;
@@ -17,7 +16,7 @@ static class Program
 
         GameObject bootstrap = new GameObject("Bootstrap");
         bootstrap.SetActive(false);
-        SetSerializedField(bootstrap.AddComponent<AudioBootstrap>(), "m_Settings", settings);
+        PlayerLoop.SetSerializedField(bootstrap.AddComponent<AudioBootstrap>(), "m_Settings", settings);
         bootstrap.SetActive(true);
 
         new GameObject("Listener").AddComponent<AudioObjectListener>();
@@ -27,9 +26,9 @@ static class Program
         speaker.transform.position = new Vector3(2, 0, 1);
         AudioObject audioObject = speaker.AddComponent<AudioObject>();
         AudioPlayer player = speaker.AddComponent<AudioPlayer>();
-        SetSerializedField(player, "m_Event", (AudioEventID) AudioEngine.StringToID("event://tone"));
-        SetSerializedField(player, "m_Object", audioObject);
-        SetSerializedField(player, "m_EventType", AudioTrigger.EventType.Start);
+        PlayerLoop.SetSerializedField(player, "m_Event", (AudioEventID) AudioEngine.StringToID("event://tone"));
+        PlayerLoop.SetSerializedField(player, "m_Object", audioObject);
+        PlayerLoop.SetSerializedField(player, "m_EventType", AudioTrigger.EventType.Start);
         speaker.SetActive(true);
 
         // 60 frames a second, for a second: the tone lasts half of one.
@@ -41,19 +40,5 @@ static class Program
 
         Console.WriteLine("Example done.");
         return 0;
-    }
-
-    static void SetSerializedField(object inTarget, string inName, object inValue)
-    {
-        for (Type type = inTarget.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo field = type.GetField(inName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(inTarget, inValue);
-                return;
-            }
-        }
-        throw new MissingFieldException(inTarget.GetType().Name, inName);
     }
 }

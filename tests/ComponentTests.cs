@@ -21,10 +21,10 @@ namespace Sylenor.Tests
         {
             GameObject gameObject = Make(inType.ToString(), false);
             AudioPlayer player = gameObject.AddComponent<AudioPlayer>();
-            SetField(player, "m_Event", (AudioEventID) AudioEngine.StringToID("event://tone"));
-            SetField(player, "m_EventType", inType);
-            SetField(player, "m_Mode", inMode);
-            SetField(player, "m_Limit", inLimit);
+            PlayerLoop.SetSerializedField(player, "m_Event", (AudioEventID) AudioEngine.StringToID("event://tone"));
+            PlayerLoop.SetSerializedField(player, "m_EventType", inType);
+            PlayerLoop.SetSerializedField(player, "m_Mode", inMode);
+            PlayerLoop.SetSerializedField(player, "m_Limit", inLimit);
             gameObject.SetActive(true);
             return player;
         }

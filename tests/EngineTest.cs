@@ -91,20 +91,6 @@ namespace Sylenor.Tests
             return frames;
         }
 
-        static protected void SetField(object inTarget, string inName, object inValue)
-        {
-            for (Type type = inTarget.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(inName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(inTarget, inValue);
-                    return;
-                }
-            }
-            throw new MissingFieldException(inName);
-        }
-
         /// <summary>
         /// The pooled AudioSource playing the handle's first track.
         /// </summary>

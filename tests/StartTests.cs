@@ -11,7 +11,7 @@ namespace Sylenor.Tests
         public void BootstrapAwakeInitializesAndShutdownEndsTheEngine()
         {
             GameObject gameObject = Make("Bootstrap", false);
-            SetField(gameObject.AddComponent<AudioBootstrap>(), "m_Settings", Settings());
+            PlayerLoop.SetSerializedField(gameObject.AddComponent<AudioBootstrap>(), "m_Settings", Settings());
             Assert.False(AudioEngine.IsInitialized());
 
             gameObject.SetActive(true);

@@ -40,6 +40,24 @@ namespace UnityEngine
             return method;
         }
 
+        /// <summary>
+        /// Fills a serialized field, on the type or its base classes, as the host's scene loading
+        /// does.
+        /// </summary>
+        static public void SetSerializedField(object inTarget, string inName, object inValue)
+        {
+            for (Type type = inTarget.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(inName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(inTarget, inValue);
+                    return;
+                }
+            }
+            throw new MissingFieldException(inTarget.GetType().Name, inName);
+        }
+
         static private List<T> Snapshot<T>() where T : Component
         {
             List<T> list = new List<T>();
