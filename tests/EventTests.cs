@@ -176,6 +176,31 @@ namespace Sylenor.Tests
         }
 
         [Fact]
+        public void AReusedSlotKeepsNoDelayOrSeekFromItsLastUse()
+        {
+            StartEngine();
+            // The delayed tone waits a quarter of a second: 15 frames.
+            AudioHandle delayed = AudioEngine.PostEvent("event://delayed");
+            Frames(3);
+            delayed.Stop(0);
+            Frames(1);
+            AudioHandle overridden = AudioEngine.PostEvent("event://tone", null, AudioEventFlags.PlayManually)
+                .OverrideSample(AudioEngine.StringToID("sample://high")).Play();
+            // The left-over 0.2 s of delay would hold it back for 12 more frames.
+            Frames(2);
+            Assert.True(SourceOf(overridden).isPlaying);
+
+            overridden.Stop(0);
+            Frames(1);
+            AudioEngine.PostEvent("event://tone", null, AudioEventFlags.PlayManually).SeekPlaybackPosition(0.3f).Release();
+            Frames(1);
+            AudioHandle next = AudioEngine.PostEvent("event://tone");
+            Frames(1);
+            // One frame at 8 kHz is about 133 samples.
+            Assert.InRange(SourceOf(next).timeSamples, 1, 200);
+        }
+
+        [Fact]
         public void StopAllStopsOneObjectsEventsThenAll()
         {
             StartEngine();

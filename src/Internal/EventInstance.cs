@@ -201,6 +201,7 @@ namespace Sylenor.Internal
             m_Flags = 0;
             Settings.Reset();
             m_StopFadeVolume = 1.0f;
+            m_PlaybackTime = 0;
 
             for (int i = 0; i < m_Tracks.Count; ++i)
                 m_Tracks[i].Dispose();

@@ -129,6 +129,7 @@ namespace Sylenor.Internal
             m_Source.Stop();
 
             m_PlaybackTime = 0;
+            m_Delay = 0;
             m_Source.clip = null;
             m_Source.gameObject.SetActive(false);
 
