@@ -11,8 +11,8 @@ namespace Sylenor
         [SerializeField] private AudioBusID m_BusOverride = AudioBusID.Null;
 
         /// <summary>
-        /// Every instance shares the same RuntimeSettings.Default object; it is not a per-object
-        /// copy.
+        /// Each instance boxes its own copy of RuntimeSettings.Default, a struct, so a change to one
+        /// object's voice stays with that object.
         /// </summary>
         public readonly IAudioVoice Voice = Internal.RuntimeSettings.Default;
 

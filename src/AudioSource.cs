@@ -19,7 +19,7 @@ namespace Sylenor
         /// <summary>
         /// If an event may be played more than once at the same time.
         /// </summary>
-        ReplayableInstance = 3,
+        ReplayableInstance = 1 << 2,
     }
 
     /// <summary>

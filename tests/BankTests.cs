@@ -14,8 +14,12 @@ namespace Sylenor.Tests
             Assert.False(AudioEngine.HasEvent("event://second"));
             RunUntilDone(AudioEngine.WaitToFinishLoading());
             Assert.True(AudioEngine.HasEvent("event://second"));
+            // Its bus hangs under bus://sfx, and leaves it with the bank.
+            Bus sfx = AudioMgr.Get().MasterBank.GetBus("bus://sfx");
+            Assert.Single(sfx.ChildBus);
             AudioEngine.UnloadBank("bank://second");
             Assert.False(AudioEngine.HasEvent("event://second"));
+            Assert.Empty(sfx.ChildBus);
 
             int bankID = AudioEngine.StringToID("bank://second");
             AudioEngine.LoadBank(bankID);

@@ -18,7 +18,10 @@ namespace Sylenor.Tests
                 AudioEngine.PostEvent(eventID),
                 AudioEngine.PostEvent((AudioEventID) eventID),
                 audioObject.PostEvent("event://tone"),
+                AudioEngine.PostEvent("event://tone", null, AudioEventFlags.ReplayableInstance),
             };
+            // A track without samples has no clip to play or seek; its event ends.
+            AudioHandle empty = AudioEngine.PostEvent("event://empty");
 
             Frames(1);
             foreach (AudioHandle handle in handles)
@@ -32,6 +35,7 @@ namespace Sylenor.Tests
             Frames(8);
             foreach (AudioHandle handle in handles)
                 Assert.False(handle.Exists());
+            Assert.False(empty.Exists());
         }
 
         [Fact]
@@ -61,10 +65,14 @@ namespace Sylenor.Tests
             int position = source.timeSamples;
             Frames(5);
             Assert.Equal(position, source.timeSamples);
+            // A seek while paused lands at once; 0.25 s is sample 2000.
+            handle.SeekPlaybackPosition(0.25f);
+            Assert.Equal(2000, source.timeSamples);
 
             handle.Resume();
             Frames(1);
             Assert.True(source.isPlaying);
+            Assert.InRange(handle.GetPlaybackPosition(), 0.26f, 0.27f);
 
             handle.Stop(0.1f);
             Frames(3);

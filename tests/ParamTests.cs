@@ -32,6 +32,12 @@ namespace Sylenor.Tests
             Frames(1);
             Assert.Equal(0.5f, SourceOf(matched).volume);
             Assert.Equal(1f, SourceOf(fallback).volume);
+
+            // Play selects again: the matched variant has as many tracks, which take its settings.
+            AudioEngine.Params.SetInt("param://int", 1);
+            fallback.Play();
+            Frames(1);
+            Assert.Equal(0.5f, SourceOf(fallback).volume);
         }
 
         [Fact]
@@ -73,6 +79,29 @@ namespace Sylenor.Tests
             Assert.Equal(0f, source.volume, 3);
             Assert.Equal(0f, source.spatialBlend, 3);
             Assert.True(source.mute);
+        }
+
+        [Fact]
+        public void ResetsReturnARealtimeParameterAndItsTargetToTheDefaultOnlyInTheirOwnSet()
+        {
+            StartEngine();
+            int paramID = AudioEngine.StringToID("param://rtpc");
+            AudioEngine.Params.SetRealtime("param://rtpc", 0.25f);
+            AudioEngine.Params.Reset("param://rtpc");
+            Assert.Equal(1f, AudioEngine.Params.GetRealtime("param://rtpc"));
+            AudioEngine.Params.SetRealtime(paramID, 0.25f);
+            AudioEngine.Params.Reset(paramID);
+            Assert.Equal(1f, AudioEngine.Params.GetRealtime(paramID));
+
+            // On an object's set a reset makes its own override and leaves the global value.
+            AudioObject audioObject = Make("Speaker").AddComponent<AudioObject>();
+            AudioEngine.Params.SetRealtime("param://rtpc", 0.5f);
+            audioObject.Params.ResetRealtime(paramID, 0.5f);
+            Assert.Equal(0.5f, AudioEngine.Params.GetRealtime(paramID));
+            audioObject.Params.ClearOverride(paramID);
+            audioObject.Params.ResetRealtime("param://rtpc");
+            Assert.Equal(0.5f, AudioEngine.Params.GetRealtime("param://rtpc"));
+            Assert.Equal(1f, audioObject.Params.GetRealtime("param://rtpc"));
         }
 
         [Fact]

@@ -127,18 +127,29 @@ namespace Sylenor.Tests
         }
 
         [Fact]
+        public void ACopiedBusKeepsItsSourcesParent()
+        {
+            BusData source = new BusData();
+            source.CreateDefault();
+            source.ID = 5;
+            BusData copy = new BusData();
+            copy.CopyFrom(source);
+            Assert.Equal(Bus.MASTER_BUS_ID, copy.ParentID);
+        }
+
+        [Fact]
         public void OlderDataSkipsWhatItsVersionLacksAndBoolParamsReadARangeOfZeroToOne()
         {
             BankData data = null;
             Assert.True(Serializer.Read(ref data, (TextAsset) Resources.LoadAsync<TextAsset>("Data/versions").asset, Serializer.Format.JSON));
 
-            Assert.Null(data.Buses[0].StateChanges);
-            Assert.Null(data.Buses[0].RealtimeCurves);
+            Assert.Empty(data.Buses[0].StateChanges);
+            Assert.Empty(data.Buses[0].RealtimeCurves);
             Assert.Single(data.Buses[1].StateChanges);
-            Assert.Null(data.Buses[1].RealtimeCurves);
+            Assert.Empty(data.Buses[1].RealtimeCurves);
             Assert.Single(data.Events[0].StateChanges);
             Assert.Null(data.Events[0].RealtimeCurves);
-            Assert.Null(data.Events[0].Variants[0].Tracks[0].StateChanges);
+            Assert.Empty(data.Events[0].Variants[0].Tracks[0].StateChanges);
 
             ParamData param = data.Params[0];
             Assert.Equal(1, param.DefaultValue);

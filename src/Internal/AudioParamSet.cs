@@ -171,6 +171,7 @@ namespace Sylenor.Internal {
             entry.Data.Reset(ref entry.Value);
             if (entry.Data.Type == ParamType.Realtime) {
                 entry.Transition.Stop();
+                entry.RealtimeTarget = entry.Value;
             }
             else if (entry.Data.Type == ParamType.State) {
                 entry.Transition.Stop();
@@ -188,6 +189,7 @@ namespace Sylenor.Internal {
             entry.Data.Reset(ref entry.Value);
             if (entry.Data.Type == ParamType.Realtime) {
                 entry.Transition.Stop();
+                entry.RealtimeTarget = entry.Value;
             }
             else if (entry.Data.Type == ParamType.State) {
                 entry.Transition.Stop();
@@ -622,9 +624,9 @@ namespace Sylenor.Internal {
             Entry entry;
             int paramId = AudioEngine.StringToID(inParamName);
 
-            // This looks up with parent fallback rather than creating an entry, so on an object
-            // set without an override it resets and fades the parent's entry.
-            if (!TryGetEntry(paramId, out entry, true)) {
+            // Like the setters, this creates an override entry on an object set, so only this
+            // object's value is reset and faded.
+            if (!TryGetOrCreateEntry(paramId, out entry)) {
                 Debug.LogWarning("No parameter with name " + inParamName);
                 return;
             }
@@ -651,7 +653,7 @@ namespace Sylenor.Internal {
 
         public void ResetRealtime(int inParamID, float inTransitionDuration = 0, Curve inTransitionCurve = Curve.Linear) {
             Entry entry;
-            if (!TryGetEntry(inParamID, out entry, true)) {
+            if (!TryGetOrCreateEntry(inParamID, out entry)) {
                 Debug.LogWarning("No parameter with name " + inParamID);
                 return;
             }

@@ -256,8 +256,8 @@ namespace Sylenor.Internal
         }
 
         /// <summary>
-        /// Removal reverses Merge, but buses are disconnected from inMasterBus only, whatever
-        /// parent they were connected to.
+        /// Removal reverses Merge: each bus is disconnected from the parent it was connected to,
+        /// unless that parent, from the same bank, has already left the target.
         /// </summary>
         static internal void Unmerge(Bank inSource, Bank inTarget, Bus inMasterBus, AudioParamSet inParamSet)
         {
@@ -269,7 +269,9 @@ namespace Sylenor.Internal
             foreach (var current in inSource.m_Buses)
             {
                 inTarget.m_Buses.Remove(current.Key);
-                inMasterBus.Disconnect(current.Value);
+                Bus parent;
+                if (inTarget.TryGetBus(current.Value.ParentID, out parent))
+                    parent.Disconnect(current.Value);
                 // Clean runs after the entry leaves the target, so later lookups cannot find a
                 // half-torn-down object.
                 current.Value.Clean();

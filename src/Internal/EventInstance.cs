@@ -156,7 +156,7 @@ namespace Sylenor.Internal
                 int trackCount = inVariant == null ? 0 : inVariant.Tracks.Length;
 
                 // Tracks are only swapped when the count differs; with the same count the existing
-                // tracks are kept and not re-initialized for the new variant.
+                // tracks are kept and re-initialized for the new variant.
                 if (m_Tracks.Count != trackCount)
                 {
                     for (int i = 0; i < m_Tracks.Count; ++i)
@@ -172,6 +172,14 @@ namespace Sylenor.Internal
                         {
                             m_Tracks[i].Initialize(m_Event, inVariant.Tracks[i], m_Params);
                         }
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < m_Tracks.Count; ++i)
+                    {
+                        m_Tracks[i].Dispose();
+                        m_Tracks[i].Initialize(m_Event, inVariant.Tracks[i], m_Params);
                     }
                 }
 

@@ -230,7 +230,7 @@ namespace Sylenor.Internal
             if (m_RefCount < 0) {
                 AudioClip clip = (AudioClip)request.asset;
                 if (clip) {
-                    UnityEngine.Object.Destroy(clip);
+                    Resources.UnloadAsset(clip);
                 }
                 yield break;
             }

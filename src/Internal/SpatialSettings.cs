@@ -37,8 +37,8 @@ namespace Sylenor.Internal
         public void Serialize(Serializer ioSerializer)
         {
             ioSerializer.Serialize("enabled", ref Enabled);
-            // When Enabled is false, no other field is read, so those fields keep whatever values
-            // they already held.
+            // When Enabled is false, no other field but spatialize is read, so those fields keep
+            // whatever values they already held.
             if (Enabled)
             {
                 ioSerializer.Object("distance", ref Distance);
@@ -47,6 +47,10 @@ namespace Sylenor.Internal
                 ioSerializer.Serialize("dopplerLevel", ref DopplerLevel);
                 ioSerializer.Serialize("spread", ref Spread);
                 ioSerializer.Serialize("followObject", ref FollowObject, false);
+            }
+            else
+            {
+                ioSerializer.Serialize("spatialize", ref Spatialize, false);
             }
         }
 

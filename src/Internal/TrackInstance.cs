@@ -394,7 +394,7 @@ namespace Sylenor.Internal
         public void SeekPlaybackPosition(float inPosition)
         {
             m_PlaybackTime = inPosition;
-            if (m_CurrentState == State.Playing)
+            if (m_CurrentState == State.Playing || m_CurrentState == State.Paused)
             {
                 SyncSourcePlaybackTime();
             }
@@ -440,6 +440,13 @@ namespace Sylenor.Internal
         /// </summary>
         private void SyncSourcePlaybackTime()
         {
+            // A track without a clip (no samples) has nothing to seek.
+            if (m_Source.clip == null)
+            {
+                m_PlaybackTime = 0;
+                return;
+            }
+
             // A seek past the end wraps on a looping event; on a non-looping event the offset is
             // capped at the last sample. For example, 3 s at 44100 Hz gives sample 132300.
             int sampleOffset = Mathf.RoundToInt(m_PlaybackTime * m_Source.clip.frequency);

@@ -43,8 +43,7 @@ namespace Sylenor.Internal.Format
             Volume = inSource.Volume;
             Pitch = inSource.Pitch;
             SpatialBlend = inSource.SpatialBlend;
-            // ParentID is taken from the source's ID, not from its ParentID.
-            ParentID = inSource.ID;
+            ParentID = inSource.ParentID;
             DuckSourceID = inSource.DuckSourceID;
             DuckVolume = inSource.DuckVolume;
             DuckTransitionDurationAttack = inSource.DuckTransitionDurationAttack;
@@ -92,15 +91,23 @@ namespace Sylenor.Internal.Format
             }
 
             // Data older than version 2 has no state changes, and data older than version 3 has no
-            // realtime curves. Those fields then stay as they were before reading.
+            // realtime curves. Those fields are then empty.
             if (ioSerializer.ObjectVersion >= 2)
             {
                 ioSerializer.ObjectArray("stateChanges", ref StateChanges);
+            }
+            else
+            {
+                StateChanges = new StateChangeData[0];
             }
 
             if (ioSerializer.ObjectVersion >= 3)
             {
                 ioSerializer.ObjectArray("realtimeCurves", ref RealtimeCurves);
+            }
+            else
+            {
+                RealtimeCurves = new RealtimeCurveData[0];
             }
         }
 

@@ -38,6 +38,7 @@ namespace Sylenor.Internal.Format
         public void CopyFrom(EventVariantData inSource)
         {
             Name = inSource.Name;
+            Comments = inSource.Comments;
 
             if (inSource.Actions != null)
             {

@@ -129,9 +129,11 @@ namespace Sylenor.Internal.Format
             ioSerializer.Object("pitchRandom", ref PitchRandom);
             ioSerializer.Array("sampleIds", ref SampleIds);
             ioSerializer.ObjectArray("realtimeCurves", ref RealtimeCurves);
-            // Only read or written from version 2 onward, so version 1 data keeps the field value.
+            // Only read or written from version 2 onward; version 1 data has no state changes.
             if (ioSerializer.ObjectVersion >= 2)
                 ioSerializer.ObjectArray("stateChanges", ref StateChanges);
+            else
+                StateChanges = new StateChangeData[0];
         }
 
         /// <summary>
