@@ -51,7 +51,7 @@ namespace Sylenor
         void    ResetLowPassFilter();
 
         float   GetTimeScale();
-        void    SetTimeScale(float inLowPassFilter);
+        void    SetTimeScale(float inTimeScale);
         void    ResetTimeScale();
     }
 }

@@ -170,9 +170,9 @@ namespace Sylenor.Internal
             return returnVal;
         }
 
-        public bool TryGetParam(int inID, out Param outEvent)
+        public bool TryGetParam(int inID, out Param outParam)
         {
-            return m_Params.TryGetValue(inID, out outEvent);
+            return m_Params.TryGetValue(inID, out outParam);
         }
 
         public void GetParams(ref List<Param> ioParams)

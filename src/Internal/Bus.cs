@@ -267,9 +267,9 @@ namespace Sylenor.Internal
             return m_UserSettings.SpatialBlend;
         }
 
-        public void SetUserSpatial(Single inbSpatialBlend)
+        public void SetUserSpatial(Single inSpatialBlend)
         {
-            m_UserSettings.SpatialBlend = inbSpatialBlend;
+            m_UserSettings.SpatialBlend = inSpatialBlend;
         }
 
         #endregion // Game Settings

@@ -394,8 +394,8 @@ namespace Sylenor.Internal
 
             bool trackActive = false;
             bool bLoading = false;
-            bool updatePriority = false;
-            Vector3 priorityPosition = default(Vector3);
+            bool bFollowObject = false;
+            Vector3 followPosition = default(Vector3);
             // Time scale from all layers scales the delta handed to tracks, e.g. 0.02 s at scale
             // 0.5 advances tracks by 0.01 s.
             float updateTime = inDeltaTime * m_LastKnownSettings.TimeScale;
@@ -404,15 +404,15 @@ namespace Sylenor.Internal
             // and no position override is set; an override pins the position.
             if (m_Event.Spatial.Enabled && !m_OverridePosition.HasValue && m_IsAttachedToObject && m_Event.Spatial.FollowObject)
             {
-                updatePriority = true;
-                priorityPosition = m_Object.CachedTransform.position;
+                bFollowObject = true;
+                followPosition = m_Object.CachedTransform.position;
             }
 			
             for (int i = 0; i < m_Tracks.Count; ++i)
             {
-                if (updatePriority)
+                if (bFollowObject)
                 {
-                    m_Tracks[i].SetPosition(priorityPosition);
+                    m_Tracks[i].SetPosition(followPosition);
                 }
 
                 m_Tracks[i].EvaluateCurves(m_Params);

@@ -22,7 +22,7 @@ namespace Sylenor.Internal
             get { return m_Data.ID; }
         }
 
-        public EventVariant[] Tracks
+        public EventVariant[] Variants
         {
             get { return m_Variants; }
         }

@@ -125,9 +125,9 @@ namespace Sylenor.Internal
         /// <summary>
         /// Gets the AudioBank with the given ID.
         /// </summary>
-        public Boolean TryGetBank(Int32 inID, out Bank outEvent)
+        public Boolean TryGetBank(Int32 inID, out Bank outBank)
         {
-            return m_Banks.TryGetValue(inID, out outEvent);
+            return m_Banks.TryGetValue(inID, out outBank);
         }
 
         #endregion // Events

@@ -21,7 +21,7 @@ namespace Sylenor.Internal
 
         #endregion // Variables
 
-        public String Path
+        public String Name
         {
             get { return m_Data.Name; }
         }
