@@ -49,7 +49,7 @@ namespace Sylenor
                 // and every member checks for that.
                 EventInstance target = mgr.Pool[this];
                 if (target != null) {
-                    return (AudioEventID) target.GetEvent().ID;
+                    return target.GetEvent().ID;
                 }
             }
             // Falls back to Null when the engine is absent or the instance is gone.

@@ -37,14 +37,13 @@ namespace Sylenor
         {
             get
             {
-                IAudioParamSet params_ = m_Params;
-                if (params_ == null)
+                if (m_Params == null)
                 {
                     // Created lazily with whatever manager exists at first access. Later changes
                     // of manager do not rebind it.
-                    m_Params = params_ = new Sylenor.Internal.AudioParamSet(Sylenor.Internal.AudioMgr.Get(), this);
+                    m_Params = new Sylenor.Internal.AudioParamSet(Sylenor.Internal.AudioMgr.Get(), this);
                 }
-                return params_;
+                return m_Params;
             }
         }
 

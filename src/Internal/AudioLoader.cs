@@ -90,8 +90,7 @@ namespace Sylenor.Internal
                     int count = Mathf.Min(m_Queue.Count, m_MaxConcurrent);
                     for (int i = 0; i < count; i++)
                     {
-                        var loader = m_Queue[i];
-                        m_Running.Add(loader);
+                        m_Running.Add(m_Queue[i]);
                     }
                     m_Queue.RemoveRange(0, count);
                     // Waits until every loader in the batch has finished before taking the next

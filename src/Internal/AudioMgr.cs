@@ -186,7 +186,7 @@ namespace Sylenor.Internal
             // transform has moved for the frame.
             if (m_ListenerPositionSource != null)
             {
-                m_ListenerTransform.transform.SetPositionAndRotation(m_ListenerPositionSource.position, m_ListenerPositionSource.rotation);
+                m_ListenerTransform.SetPositionAndRotation(m_ListenerPositionSource.position, m_ListenerPositionSource.rotation);
             }
 
             m_MasterBank.MasterBus.Update(Sylenor.Internal.RuntimeSettings.Default, Time.deltaTime);

@@ -18,7 +18,7 @@ namespace Sylenor.Internal {
         static public uint GenerateID(uint inIndex, uint inCounter) {
             // Packs a 24-bit slot index with an 8-bit counter: index 5 and counter 3 give
             // 0x03000005. Counters above 255 wrap to their low 8 bits.
-            return inIndex & INDEX_MASK | (uint) (inCounter << COUNTER_SHIFT) & COUNTER_MASK;
+            return inIndex & INDEX_MASK | (inCounter << COUNTER_SHIFT) & COUNTER_MASK;
         }
         
         #endregion // ID Layout
@@ -80,8 +80,7 @@ namespace Sylenor.Internal {
                 m_Players[i] = desc;
                 m_FreeInstances.Add(desc);
 
-                TrackInstance src = CreateTrack();
-                m_FreeTracks.Add(src);
+                m_FreeTracks.Add(CreateTrack());
             }
         }
 
@@ -91,7 +90,7 @@ namespace Sylenor.Internal {
             // Sources start inactive and parented to the manager, so they are destroyed along with
             // it.
             GameObject sourceObject = new GameObject("[UNUSED]");
-            sourceObject.gameObject.SetActive(false);
+            sourceObject.SetActive(false);
             sourceObject.transform.SetParent(m_Manager.gameObject.transform);
             AudioSource source = sourceObject.AddComponent<AudioSource>();
             source.playOnAwake = false;
@@ -151,8 +150,7 @@ namespace Sylenor.Internal {
             for (int i = 0; i < inCount; i++) {
                 // Takes tracks from the end of the free list so the matching RemoveRange drops
                 // exactly those entries.
-                var desc = m_FreeTracks[last - i];
-                ioSources.Add(desc);
+                ioSources.Add(m_FreeTracks[last - i]);
             }
 
             m_FreeTracks.RemoveRange(m_FreeTracks.Count - inCount, inCount);

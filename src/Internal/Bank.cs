@@ -242,10 +242,9 @@ namespace Sylenor.Internal
 
             foreach (var current in inSource.m_Buses.Values)
             {
-                int parentID = current.ParentID;
                 // The parent is looked up in the target, not the source, so a parent bus must
                 // already be merged or be in this bank. A missing parent gives null and throws.
-                inTarget.GetBus(parentID).Connect(current);
+                inTarget.GetBus(current.ParentID).Connect(current);
             }
 
             foreach (var current in toPreload)

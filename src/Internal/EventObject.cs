@@ -83,8 +83,7 @@ namespace Sylenor.Internal
             m_Variants = new EventVariant[m_Data.Variants.Length];
             for(Int32 i = 0; i < m_Variants.Length; ++i)
             {
-                EventVariant variant = new EventVariant(this, m_Data.Variants[i], i);
-                m_Variants[i] = variant;
+                m_Variants[i] = new EventVariant(this, m_Data.Variants[i], i);
             }
         }
 

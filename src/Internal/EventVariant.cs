@@ -50,8 +50,7 @@ namespace Sylenor.Internal
             m_Tracks = new PlaybackTrack[m_Data.Tracks.Length];
             for(Int32 i = 0; i < m_Tracks.Length; ++i)
             {
-                PlaybackTrack track = new PlaybackTrack(m_Data.Tracks[i]);
-                m_Tracks[i] = track;
+                m_Tracks[i] = new PlaybackTrack(m_Data.Tracks[i]);
             }
         }
 

@@ -177,8 +177,7 @@ namespace Sylenor.Internal
         {
             // Dynamic samples live under their own path prefix, so the ID must be built with the
             // same prefix that LoadDynamicSample uses.
-            Int32 sampleID = AudioEngine.StringToID("sample/dynamic://" + inSamplePath);
-            return ReleaseDynamicSample(sampleID);
+            return ReleaseDynamicSample(AudioEngine.StringToID("sample/dynamic://" + inSamplePath));
         }
 
         /// <summary>

@@ -39,12 +39,9 @@ namespace Sylenor.Internal.Format
         {
             ParamID = inSource.ParamID;
             Target = inSource.Target;
-            {
-                // Copies through the serialized form, so the new AnimationCurve does not share
-                // keys with the source.
-                SerializedAudioCurve srcCurve = new SerializedAudioCurve(inSource.Curve);
-                Curve = srcCurve.GenerateCurve();
-            }
+            // Copies through the serialized form, so the new AnimationCurve does not share keys
+            // with the source.
+            Curve = new SerializedAudioCurve(inSource.Curve).GenerateCurve();
         }
 
         public void Serialize(Serializer ioSerializer)

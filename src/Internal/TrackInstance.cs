@@ -381,7 +381,7 @@ namespace Sylenor.Internal
         public float GetPlaybackPosition()
         {
             // With no asset loaded, the stored time is returned even when it is zero.
-            if (m_PlaybackTime != 0 || !(m_Sample?.Asset != null))
+            if (m_PlaybackTime != 0 || m_Sample?.Asset == null)
             {
                 return m_PlaybackTime;
             }
