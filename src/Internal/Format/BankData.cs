@@ -107,7 +107,7 @@ namespace Sylenor.Internal.Format
 
             // The master bank's ID is derived from its path, so the path and ID must change
             // together.
-            data.Path = "bank://";
+            data.Path = Bank.MASTER_BANK_NAME;
             data.ID = AudioEngine.StringToID(data.Path);
             data.Samples = new SampleData[0];
             // The master bank holds only the master bus.

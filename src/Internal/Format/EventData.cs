@@ -27,7 +27,7 @@ namespace Sylenor.Internal.Format
 
         public void CreateDefault()
         {
-            BusId = AudioEngine.StringToID("bus://");
+            BusId = Bus.MASTER_BUS_ID;
             Loop = false;
             Preload = true;
 
